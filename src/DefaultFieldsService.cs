@@ -10,7 +10,7 @@ using Talrotro.FunctionBuilder.Common.Tuples;
 using Talrotro.FunctionBuilder.Metadata.Data.Interfaces;
 using Talrotro.FunctionBuilder.Metadata.Enumerations;
 using Talrotro.FunctionBuilder.Common.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Talrotro.FunctionBuilder.FieldsService
 {

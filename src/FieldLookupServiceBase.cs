@@ -1,7 +1,7 @@
 using Talrotro.OfficeTools.DataModel;
 using System;
 using Talrotro.FunctionBuilder.Common.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Talrotro.FunctionBuilder.FieldsService
 {

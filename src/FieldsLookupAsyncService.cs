@@ -14,7 +14,7 @@ using Talrotro.FunctionBuilder.Metadata.Interfaces;
 using Talrotro.FunctionBuilder.Metadata.Parsers;
 using Talrotro.OfficeTools.DataModel;
 using Talrotro.Util;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

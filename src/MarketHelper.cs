@@ -7,7 +7,7 @@ using Talrotro.FunctionBuilder.Common.Helpers;
 using Talrotro.FunctionBuilder.Metadata.Data;
 using Talrotro.FunctionBuilder.Metadata.Enumerations;
 using Talrotro.FunctionBuilder.Metadata.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Talrotro.FunctionBuilder.FieldsService
 {

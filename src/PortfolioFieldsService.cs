@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using Talrotro.FunctionBuilder.Common.Tuples;
 using Talrotro.FunctionBuilder.Metadata.Data.Interfaces;
 using Talrotro.FunctionBuilder.Metadata.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Talrotro.FunctionBuilder.FieldsService
 {

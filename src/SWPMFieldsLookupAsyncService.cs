@@ -15,7 +15,7 @@ using Talrotro.FunctionBuilder.Metadata.Elements.Interfaces;
 using Talrotro.FunctionBuilder.Metadata.Interfaces;
 using Talrotro.FunctionBuilder.Metadata.Parsers;
 using Talrotro.FunctionBuilder.ParamsService;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Talrotro.FunctionBuilder.FieldsService
 {

@@ -9,7 +9,7 @@ using Talrotro.FunctionBuilder.Common.Logging;
 using Talrotro.FunctionBuilder.Common.Tuples;
 using Talrotro.FunctionBuilder.Metadata.Interfaces;
 using Talrotro.OfficeTools.DataModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Talrotro.FunctionBuilder.FieldsService
 {
