@@ -56,9 +56,9 @@ namespace Talrotro.FunctionBuilder.FieldsService
 				var fields = functionData.Parameters[fieldParameterMetadata].Values.Select(v => v.StringValue).ToArray();
 				if (fields.Length > 0)
 				{
-					// Each override found yields one member, so the count of returned members
-					// equals the count of distinct overrides.
-					return ReadValuesOfSetForFields(functionData, fields, securityString).Select(kdt => new ParameterValueMember<string>());
+					// Each override found yields one member carrying it: the override's key as the
+					// value and its description.
+					return ReadValuesOfSetForFields(functionData, fields, securityString).Select(kdt => new ParameterValueMember<string> { Value = kdt.Key, Description = kdt.Description });
 				}
 			}
 
