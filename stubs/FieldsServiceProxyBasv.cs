@@ -53,15 +53,17 @@ namespace Talrotro.OfficeTools.DataModel.Basv
         private static readonly CatalogField[] Catalog =
         {
             new CatalogField("PX_LAST", "Last Price", "PR005", CalcrtType.CYCLIC)
-                {Content = new[] {Realtime, Static, Historical}, DataSources = new[] {DS.Realtime, DS.Reference, DS.Historical, DS.Intraday}},
+                {Content = new[] {Realtime, Static, Historical, Reference}, DataSources = new[] {DS.Realtime, DS.Reference, DS.Historical, DS.Intraday}},
             new CatalogField("PX_OPEN", "Open Price", "PR002", CalcrtType.CYCLIC)
                 {Content = new[] {Realtime, Historical}, DataSources = new[] {DS.Realtime, DS.Historical, DS.Intraday}},
             new CatalogField("PX_VOLUME", "Volume", "PR013", CalcrtType.CYCLIC)
                 {Content = new[] {Realtime, Historical}, DataSources = new[] {DS.Realtime, DS.Historical}},
+            new CatalogField("VOLUME_AVG_30D", "30 Day Average Volume", "PR129", CalcrtType.BDP)
+                {Content = new[] {Static, Historical, Reference}, DataSources = new[] {DS.Reference, DS.Historical}},
             new CatalogField("PX_OFFICIAL_CLOSE", "Official Closing Price", "PR088", CalcrtType.HIST)
                 {Content = new[] {Historical}, DataSources = new[] {DS.Historical}},
             new CatalogField("PX_TO_BOOK_RATIO", "Price to Book Ratio", "RR010", CalcrtType.BDP)
-                {Content = new[] {Static, Historical}, DataSources = new[] {DS.Reference, DS.Historical}, Markets = Equity},
+                {Content = new[] {Static, Historical, Reference}, DataSources = new[] {DS.Reference, DS.Historical}, Markets = Equity},
             new CatalogField("CUR_MKT_CAP", "Current Market Cap", "RR902", CalcrtType.BDP)
                 {Content = new[] {Realtime, Static}, DataSources = new[] {DS.Realtime, DS.Reference}, Markets = Equity, OverriddenBy = new[] {"EQY_FUND_CRNCY"}},
             new CatalogField("EQY_FUND_CRNCY", "Fundamental Currency", "RX001", CalcrtType.OnDemand)
@@ -87,7 +89,7 @@ namespace Talrotro.OfficeTools.DataModel.Basv
             new CatalogField("(UD_002)U1234568", "Net Debt to Equity", "UD-NET_DEBT_EQUITY", CalcrtType.BDP)
                 {Content = new[] {Static, Historical}, DataSources = new[] {DS.Reference}},
             new CatalogField("MY_PRICE_FIELDS", "My Price Fields", "FG001", CalcrtType.NONE)
-                {Content = new[] {Realtime, Static, Historical}, DataSources = new[] {DS.Realtime}, FieldType = "8"},
+                {Content = new[] {Realtime, Static, Historical, Reference}, DataSources = new[] {DS.Realtime}, FieldType = "8"},
         };
 
         public FieldsServiceProxyBasv(ServiceInformation serviceInformation, int timeoutMs)
