@@ -89,14 +89,16 @@ namespace EditorHost
         }
 
         /// <summary>
-        /// Calls a set provider as the editor does: an immediate result gives its Result, any other is ended.
+        /// Calls a set provider as the editor does: an immediate result gives its Result, any other
+        /// is ended once it has completed.
         /// </summary>
         public static IEnumerable<KeyDescriptionTuple> GetValuesOfSet(IStandardSetProviderAsyncService service, IFunctionData functionData, object additionalInformation = null)
         {
             var asyncResult = service.BeginGetValuesOfSet(functionData, additionalInformation);
-            return asyncResult is GenericAsyncResult<IEnumerable<KeyDescriptionTuple>> immediate
-                ? immediate.Result
-                : service.EndGetValuesOfSet(asyncResult);
+            if (asyncResult is GenericAsyncResult<IEnumerable<KeyDescriptionTuple>> immediate)
+                return immediate.Result;
+            asyncResult.AsyncWaitHandle.WaitOne();
+            return service.EndGetValuesOfSet(asyncResult);
         }
     }
 }
