@@ -1,6 +1,6 @@
 using System.Linq;
+using EditorHost;
 using Talrotro.FunctionBuilder.FieldsService;
-using Talrotro.FunctionBuilder.Metadata.Data;
 using Xunit;
 
 namespace FieldsService.Tests
@@ -31,10 +31,7 @@ namespace FieldsService.Tests
         public void ViaOffersTheCurrenciesOutsideThePair(string parameter, string expectedKeys)
         {
             var service = new ViaFieldsAsyncService();
-            var nameAndValue = parameter.Split('=');
-            var functionData = new FunctionData();
-            functionData.Parameters[new ParameterMetadata {Id = nameAndValue[0]}] =
-                new ParameterData {Values = new[] {new ParameterValueData {StringValue = nameAndValue[1]}}};
+            var functionData = HostWiring.CreateFunctionData("FXFWD", new[] {parameter});
 
             var currencies = service.EndGetValuesOfSet(service.BeginGetValuesOfSet(functionData));
 
