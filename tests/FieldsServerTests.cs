@@ -110,15 +110,14 @@ namespace FieldsService.Tests
         }
 
         [Fact]
-        public void SyncOverridesCarryTheirOverrideAndOnlyFieldsWithOverridesAreKept()
+        public void SyncOverridesCarryTheirOverrideOnceAndOnlyFieldsWithOverridesAreKept()
         {
             var members = _container.Resolve<ISetProviderService<string>>()
-                .GetValuesOfSet(HostWiring.CreateFunctionData("BDP", new[] {"Security=IBM US Equity", "Field=CUR_MKT_CAP"}));
+                .GetValuesOfSet(HostWiring.CreateFunctionData("BDP", new[] {"Security=T 4 1/2 11/15/33 Govt", "Field=YLD_YTM_MID,DUR_ADJ_MID"}));
             var fields = _container.Resolve<IFieldOverridesLookupService>()
                 .GetFieldsThatCanHaveOverrides(new[] {"PX_LAST", "DUR_ADJ_MID", "UNKNOWN"}, "T 4 1/2 11/15/33 Govt");
 
-            var member = Assert.Single(members);
-            Assert.Equal(new[] {"EQY_FUND_CRNCY", "Fundamental Currency"}, new[] {member.Value, member.Description});
+            Assert.Equal(new[] {"YAS_BOND_PX=YAS Bond Price", "SETTLE_DT=Settlement Date"}, members.Select(m => m.Value + "=" + m.Description));
             Assert.Equal(new[] {"DUR_ADJ_MID"}, fields);
         }
     }

@@ -27,6 +27,19 @@ namespace Talrotro.FunctionBuilder.Common.Tuples
         public bool IsNotFilterable { get; set; }
         public bool IsExactMatch { get; set; }
 
+        /// <summary>
+        /// Equal as MatchItemComparer matches them, so Distinct drops a repeated key.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is KeyDescriptionTuple other && MatchItemComparer.Equals(this, other);
+        }
+
+        public override int GetHashCode()
+        {
+            return MatchItemComparer.GetHashCode(this);
+        }
+
         private class KeyComparer : IEqualityComparer<KeyDescriptionTuple>
         {
             public bool Equals(KeyDescriptionTuple x, KeyDescriptionTuple y)
