@@ -381,7 +381,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
                                                          Action = KeyDescriptionActionEnum.DisplaySelectInsert,
                                                          DisplayName = fieldId,
                                                          AltValue = fieldId,
-                                                         DataSources = GetDataSources(fi.Attributes.ApiDatasourceFlags), 
+                                                         DataSources = GetDataSources(fi.Attributes?.ApiDatasourceFlags), 
                                                          FieldDataType = GetFieldDataTypeEnum(fi),
                                                          Key = fieldId,
                                                          Description = isUserDefined ?  fi.Identity.Id : fi.Identity.Definition,

@@ -48,7 +48,8 @@ namespace Talrotro.OfficeTools.DataModel.Basv
         private static readonly Market[] Equity = { Market.Equity };
 
         /// <summary>
-        /// Fields with no markets apply to all; FieldType is the "ftype" property (8: a group of fields).
+        /// Fields with no markets apply to all; FieldType is the "ftype" property (8: a group of fields);
+        /// a field with no data sources is answered without attributes.
         /// </summary>
         private static readonly CatalogField[] Catalog =
         {
@@ -68,6 +69,8 @@ namespace Talrotro.OfficeTools.DataModel.Basv
                 {Content = new[] {Realtime, Static}, DataSources = new[] {DS.Realtime, DS.Reference}, Markets = Equity, OverriddenBy = new[] {"EQY_FUND_CRNCY"}},
             new CatalogField("EQY_FUND_CRNCY", "Fundamental Currency", "RX001", CalcrtType.OnDemand)
                 {Content = new[] {Static}, DataSources = new[] {DS.Reference}, Markets = Equity},
+            new CatalogField("EQY_SH_OUT", "Shares Outstanding", "RX002", CalcrtType.BDP)
+                {Content = new[] {Static}, Markets = Equity},
             new CatalogField("BEST_EPS", "BEst EPS", "BE008", CalcrtType.BDP)
                 {Content = new[] {Static, Historical}, DataSources = new[] {DS.Reference, DS.Historical}, Markets = Equity, OverriddenBy = new[] {"BEST_FPERIOD_OVERRIDE", "BEST_DATA_SOURCE_OVERRIDE"}},
             new CatalogField("BEST_FPERIOD_OVERRIDE", "BEst Fiscal Period Override", "BE100", CalcrtType.OnDemand)
@@ -146,7 +149,7 @@ namespace Talrotro.OfficeTools.DataModel.Basv
                             ExtendedDescription = m.Field.ExtendedDescription,
                             Relevance = m.Relevance,
                             RelevanceSpecified = true,
-                            Attributes = new FieldAttributes {ApiDatasourceFlags = m.Field.DataSources, CalcrtType = m.Field.CalcrtType, CalcrtTypeSpecified = true}
+                            Attributes = m.Field.DataSources == null ? null : new FieldAttributes {ApiDatasourceFlags = m.Field.DataSources, CalcrtType = m.Field.CalcrtType, CalcrtTypeSpecified = true}
                         }
                     }
                 }).ToArray();

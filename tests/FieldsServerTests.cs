@@ -39,6 +39,7 @@ namespace FieldsService.Tests
         [InlineData("BDP:ReferenceFunction", "px", "IBM US Equity", "PX_LAST,PX_TO_BOOK_RATIO")]
         [InlineData("BDP:HistoricalFunction,ReferenceFunction", "px_t", "IBM US Equity", "PX_TO_BOOK_RATIO")]
         [InlineData("BDP", "volume", "IBM US Equity", "VOLUME_AVG_30D,PX_VOLUME")]
+        [InlineData("BDP", "eqy", "IBM US Equity", "EQY_FUND_CRNCY,EQY_SH_OUT")]
         [InlineData("BDP", "my_", "IBM US Equity", "")]
         [InlineData("BDP:ReferenceFunction", "my_", "IBM US Equity", "MY_PRICE_FIELDS")]
         public void SearchKeepsTheMarketAndContentOfTheFunctionBestFirst(string function, string typed, string security, string expectedKeys)
