@@ -50,7 +50,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
 #if DEBUG
             Debug.WriteLine("UdFieldsLookupAsyncService.BeginGetValuesOfSet");
 #endif
-            if (_allFields is null)
+            if (_allFields is null && functionData is not null)
             {
                 lock (_syncObject)
                 {
@@ -87,9 +87,8 @@ namespace Talrotro.FunctionBuilder.FieldsService
                     && asyncResult.AsyncState is Tuple<IFunctionData, IAsyncResult> tuple)
                 {
                     var functionData = tuple.Item1;
-                    var iar = tuple.Item2;
                     if (functionData is not null)
-                        return func(functionData, iar);
+                        return func.EndInvoke(asyncResult);
                 }
             }
             return EmptyValueSet;
@@ -136,29 +135,26 @@ namespace Talrotro.FunctionBuilder.FieldsService
 #if DEBUG
             Debug.WriteLine("UdFieldsLookupAsyncService.StartTimer");
 #endif
-            if (_cacheExpirationTimer is not null)
+            lock (_syncObject)
             {
-                lock (_syncObject)
+                if (_cacheExpirationTimer is not null)
                 {
-                    if (_cacheExpirationTimer is not null)
+                    _cacheExpirationTimer.Stop();
+                    _cacheExpirationTimer.Start();
+                    return;
+                }
+                _cacheExpirationTimer = new Timer { Interval = CACHE_EXPIRATION_MS, AutoReset = false };
+                // cache timeout handler just clears cache
+                _cacheExpirationTimer.Elapsed += (sender, args) =>
+                {
+                    lock (_syncObject)
                     {
-                        _cacheExpirationTimer.Stop();
-                        _cacheExpirationTimer.Start();
-                        return;
+                        _allFields = null;
+                        _cacheExpirationTimer = null;
                     }
-                }
+                };
+                _cacheExpirationTimer.Start();
             }
-            _cacheExpirationTimer = new Timer { Interval = CACHE_EXPIRATION_MS, AutoReset = false };
-            // cache timeout handler just clears cache
-            _cacheExpirationTimer.Elapsed += (sender, args) =>
-            {
-                lock (_syncObject)
-                {
-                    _allFields = null;
-                    _cacheExpirationTimer = null;
-                }
-            };
-            _cacheExpirationTimer.Start();
         }
     }
 }

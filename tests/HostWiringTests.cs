@@ -3,6 +3,7 @@ using System.Linq;
 using EditorHost;
 using Talrotro.FunctionBuilder.Common.Async;
 using Talrotro.FunctionBuilder.Common.Tuples;
+using Talrotro.FunctionBuilder.FieldsService;
 using Talrotro.FunctionBuilder.Metadata.Interfaces;
 using Unity;
 using Xunit;
@@ -98,11 +99,14 @@ namespace FieldsService.Tests
         {
             var container = HostWiring.CreateContainer();
             var service = container.Resolve<IStandardSetProviderAsyncService>("UdFieldsLookupService");
+            var searchedFields = 0;
+            ((FieldsLookupAsyncService)container.Resolve<IStandardSetProviderAsyncService>("FieldsLookupService")).FieldsFilter = f => ++searchedFields > 0;
 
             var first = HostWiring.GetValuesOfSet(service, HostWiring.CreateFunctionData("BDP", new[] {"Security=IBM US Equity"}, "rev"));
             var second = service.BeginGetValuesOfSet(HostWiring.CreateFunctionData("BDP", new[] {"Security=IBM US Equity"}, "debt"));
 
             Assert.Equal("UD_001", Keys(first));
+            Assert.Equal(2, searchedFields);
             Assert.Equal("UD_002", Keys(Assert.IsType<GenericAsyncResult<IEnumerable<KeyDescriptionTuple>>>(second).Result));
         }
     }
