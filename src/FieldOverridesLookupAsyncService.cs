@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
 using Talrotro.FunctionBuilder.Common.Async;
 using Talrotro.FunctionBuilder.Metadata.Data.Interfaces;
 using Talrotro.FunctionBuilder.Metadata.Interfaces;
@@ -128,8 +129,13 @@ namespace Talrotro.FunctionBuilder.FieldsService
 				if (asyncResult != null)
 				{
 					// After the five-second wait, a call still running leaves Results null, and
-					// the caller gets an empty array rather than an error.
-					asyncResult.AsyncResult.AsyncWaitHandle.WaitOne(WaitForResultsTimeoutInMs);
+					// the caller gets an empty array rather than an error. A finished call is
+					// ended and its state released.
+					if (asyncResult.AsyncResult.AsyncWaitHandle.WaitOne(WaitForResultsTimeoutInMs))
+					{
+						((Action<IFunctionData, string[], string, AsyncStateInfo>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
+						asyncResult.Dispose();
+					}
 
 					if(asyncResult.Results != null)
                     {
