@@ -526,9 +526,8 @@ namespace Talrotro.FunctionBuilder.FieldsService
 
         private void DebugAndLogErrorException(string s, Exception ex)
         {
-            // The exception is not written to the log; only the message is logged, at Info level.
             if (Logger != null)
-                Logger.GetLogger(this).Info(s);
+                Logger.GetLogger(this).ErrorException(s, ex);
         }
     }
 }

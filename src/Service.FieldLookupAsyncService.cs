@@ -290,10 +290,9 @@ namespace Talrotro.FunctionBuilder.FieldsService
         /// <param name="ex">The ex.</param>
         private void DebugAndLogErrorException(string s, Exception ex)
         {
-            // Only the message is logged at Info level; the exception itself is not recorded.
             if(Logger != null)
             {
-                this.Logger.GetLogger(this).Info(s);
+                this.Logger.GetLogger(this).ErrorException(s, ex);
             }
         }
     }
