@@ -24,8 +24,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
                     {
                         if (_fieldsServiceProxy == null && _startServiceRetries > 0)
                         {
-                            var serviceProxy = FieldServiceProxyFactory.GetFieldsServiceProxy();
-                            this._fieldsServiceProxy = serviceProxy;
+                            this._fieldsServiceProxy = FieldServiceProxyFactory.GetFieldsServiceProxy();
                         }
                     }
                 }

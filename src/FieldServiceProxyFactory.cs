@@ -21,9 +21,8 @@ namespace Talrotro.FunctionBuilder.FieldsService
             {
                 // The proxy is built with a fixed service name, the numbers 1 and 3, and a timeout
                 // of 15000 (15 seconds if in ms).
-                IFieldsServiceProxy fieldsServiceProxy = new FieldsServiceProxyBasv(new ServiceInformation(BASRouterType.XlFieldsService, "xlfpsvc", 1, 3),
-                                                                                    15000);
-                return fieldsServiceProxy;
+                return new FieldsServiceProxyBasv(new ServiceInformation(BASRouterType.XlFieldsService, "xlfpsvc", 1, 3),
+                                                  15000);
             }
             catch (Exception)
             {

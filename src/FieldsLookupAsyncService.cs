@@ -324,9 +324,9 @@ namespace Talrotro.FunctionBuilder.FieldsService
             try
             {
                 DebugAndLogInfo($"%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%% FieldsLookupAsyncService.GetServiceCallResults START _callSequenceNumber={_callSequenceNumber}");
-                if (result is GenericAsyncResult<IEnumerable<KeyDescriptionTuple>>)
+                if (result is GenericAsyncResult<IEnumerable<KeyDescriptionTuple>> immediateResult)
                 {
-                    return ((GenericAsyncResult<IEnumerable<KeyDescriptionTuple>>)result).Result;
+                    return immediateResult.Result;
                 }
 
                 // Results built by CreateImmediateResult were handled above; only a live proxy
@@ -344,12 +344,12 @@ namespace Talrotro.FunctionBuilder.FieldsService
                 // _fieldsServiceProxy is read again here, not the instance that began the call. A
                 // proxy result can only exist after StartService set the field, and nothing shown
                 // clears it, so this read is not null.
-                var asyncResult = _fieldsServiceProxy.EndFieldsLookup(result);
-                if (asyncResult != null && asyncResult.ResponseItems != null)
+                var response = _fieldsServiceProxy.EndFieldsLookup(result);
+                if (response != null && response.ResponseItems != null)
                 {
                     // Responses with no Item, no FieldInfo or no mnemonic are dropped here. This
                     // means the mapping below can read fi.Identity.Mnemonic without a null check.
-                    var returnItems = asyncResult.ResponseItems.Where(ri => ri.Item != null)
+                    var returnItems = response.ResponseItems.Where(ri => ri.Item != null)
                                                  .Select(ri => ri.Item)
                                                  .OfType<FieldsSearchResponse>().Where(fsr => fsr.FieldInfo != null)
                                                  .Select(fsr => fsr.FieldInfo)
@@ -376,7 +376,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
                                                          }
                                                      }
 
-                                                     var keyDescriptionTuple = new KeyDescriptionTuple()
+                                                     return new KeyDescriptionTuple()
                                                      {
                                                          Action = KeyDescriptionActionEnum.DisplaySelectInsert,
                                                          DisplayName = fieldId,
@@ -389,7 +389,6 @@ namespace Talrotro.FunctionBuilder.FieldsService
                                                          IsNotFilterable = true,
                                                          IsExactMatch = searchString != null && searchString.Equals(fieldId, StringComparison.InvariantCultureIgnoreCase)
                                                      };
-                                                     return keyDescriptionTuple;
                                                  }).ToList();
 
                     DebugAndLogInfo($"%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%% FieldsLookupAsyncService.GetServiceCallResults DONE returnItems.Count={returnItems.Count} _callSequenceNumber={_callSequenceNumber}");

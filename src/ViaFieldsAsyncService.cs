@@ -49,8 +49,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
             {
                 return new KeyDescriptionTuple[] { };
             }
-            var ret = asyncResultAsDelegate.EndInvoke(asyncResult);
-            return ret;
+            return asyncResultAsDelegate.EndInvoke(asyncResult);
         }
 
         /// <summary>
