@@ -50,12 +50,12 @@ namespace Talrotro.FunctionBuilder.FieldsService
 					functionData.Parameters[securityParameterMetadata].Values.ToList();
 				if (securityParameterDataValues.Any())
 				{
-					var iParameterValueData = securityParameterDataValues.First();
+					var securityValueData = securityParameterDataValues.First();
 					// Prefers the first external value of the security parameter and falls back to
 					// its string value when there is none.
-					securityString = iParameterValueData.ExternalValue.Any()
-						? iParameterValueData.ExternalValue.First()
-						: iParameterValueData.StringValue;
+					securityString = securityValueData.ExternalValue.Any()
+						? securityValueData.ExternalValue.First()
+						: securityValueData.StringValue;
 				}
 			}
 
@@ -116,33 +116,31 @@ namespace Talrotro.FunctionBuilder.FieldsService
 		private void GetResults(IFunctionData functionData, string[] fields, string securityString,
 			AsyncStateInfo asyncStateInfo)
 		{
-			var results = ReadValuesOfSetForFields(functionData, fields, securityString).ToArray();
-
-			asyncStateInfo.Results = results;
+			asyncStateInfo.Results = ReadValuesOfSetForFields(functionData, fields, securityString).ToArray();
 		}
 
 		private IEnumerable<KeyDescriptionTuple> GetServiceCallResults(IAsyncResult result)
 		{
 			try
 			{
-				var asyncResult = result.AsyncState as AsyncStateInfo;
-				if (asyncResult != null)
+				var asyncStateInfo = result.AsyncState as AsyncStateInfo;
+				if (asyncStateInfo != null)
 				{
 					// After the five-second wait, a call still running leaves Results null, and
 					// the caller gets an empty array rather than an error. A finished call is
 					// ended and its state released.
-					if (asyncResult.AsyncResult.AsyncWaitHandle.WaitOne(WaitForResultsTimeoutInMs))
+					if (asyncStateInfo.AsyncResult.AsyncWaitHandle.WaitOne(WaitForResultsTimeoutInMs))
 					{
 						((Action<IFunctionData, string[], string, AsyncStateInfo>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
-						asyncResult.Dispose();
+						asyncStateInfo.Dispose();
 					}
 
-					if(asyncResult.Results != null)
+					if(asyncStateInfo.Results != null)
                     {
-						return asyncResult.Results;
+						return asyncStateInfo.Results;
 					}
 				}
-				return new KeyDescriptionTuple[0];
+				return EmptyValueSet;
 			}
 			catch (Exception e)
 			{

@@ -160,7 +160,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
 				{
 					// The service is queried only when at least one field is not yet cached for
 					// this security; otherwise the cache answers alone.
-					if (fields.Where(f => !FieldOverrides.ContainsKey(GetCacheKey(securityString, f))).ToList().Any())
+					if (fields.Where(f => !FieldOverrides.ContainsKey(GetCacheKey(securityString, f))).Any())
 					{
 						var fieldsMnemonics = GetMnemonicsAndTheirOverrideMnemonics(fields, securityString);
 
@@ -168,19 +168,19 @@ namespace Talrotro.FunctionBuilder.FieldsService
 						{
 							fieldsMnemonics.ForEach(t =>
 							{
-								List<KeyDescriptionTuple> hashSet;
+								List<KeyDescriptionTuple> cachedOverrides;
 								var key = GetCacheKey(securityString, t.Item1);
-								if (!FieldOverrides.TryGetValue(key, out hashSet))
+								if (!FieldOverrides.TryGetValue(key, out cachedOverrides))
 								{
-									hashSet = new List<KeyDescriptionTuple>();
-									FieldOverrides.Add(key, hashSet);
+									cachedOverrides = new List<KeyDescriptionTuple>();
+									FieldOverrides.Add(key, cachedOverrides);
 								}
 
 								// An override already listed with the same key is not added again
 								// to that field's list.
-								if (hashSet.All(kdt => kdt.Key != t.Item2.Key))
+								if (cachedOverrides.All(kdt => kdt.Key != t.Item2.Key))
 								{
-									hashSet.Add(t.Item2);
+									cachedOverrides.Add(t.Item2);
 								}
 							});
 						}
@@ -193,7 +193,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
 					}
 					return fields.Where(f => FieldOverrides.ContainsKey(GetCacheKey(securityString, f))).Select(
 						f => FieldOverrides[GetCacheKey(securityString, f)])
-						.SelectMany(hs => hs).Distinct();
+						.SelectMany(overrides => overrides).Distinct();
 				}
 				catch (Exception e)
 				{

@@ -179,7 +179,7 @@ namespace Talrotro.FunctionBuilder.FieldsService
                 }
 
                 // A result of an unknown type gives an empty array, not null.
-                return new KeyDescriptionTuple[0];
+                return EmptyValueSet;
             }
             catch (Exception ex)
             {
